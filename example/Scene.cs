@@ -114,16 +114,16 @@ public class Scene
 		}
 	}
 
-	// Fingers that start at (x, y) and move by (dx, dy) each frame; then they lift for a frame.
+	// Fingers that touch down at (x, y), then move by (dx, dy) each frame; then they lift for a frame.
 	public static void Gesture(int frames, params (float x, float y, float dx, float dy)[] fingers)
 	{
-		for (int i = 1; i <= frames; i++)
+		for (int i = 0; i <= frames; i++)
 		{
 			Input.touches = fingers.Select(f => new Touch
 			{
-				phase = f.dx == 0 && f.dy == 0 ? TouchPhase.Stationary : TouchPhase.Moved,
+				phase = i == 0 ? TouchPhase.Began : f.dx == 0 && f.dy == 0 ? TouchPhase.Stationary : TouchPhase.Moved,
 				position = new Vector2(f.x + f.dx*i, f.y + f.dy*i),
-				deltaPosition = new Vector2(f.dx, f.dy)
+				deltaPosition = i == 0 ? Vector2.zero : new Vector2(f.dx, f.dy)
 			}).ToArray();
 			Engine.Frame(Step);
 		}

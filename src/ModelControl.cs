@@ -246,13 +246,17 @@ public class ModelControl : MonoBehaviour
 				}
 				else if (Input.touchCount > 1)
 				{
+					// A new two-finger gesture starts from its own touches, not the last gesture's.
+					if (Input.GetTouch(0).phase == TouchPhase.Began || Input.GetTouch(1).phase == TouchPhase.Began)
+					{
+						m_oPos1 = Input.GetTouch(0).position;
+						m_oPos2 = Input.GetTouch(1).position;
+					}
 					if (Input.GetTouch(0).phase == TouchPhase.Moved || Input.GetTouch(1).phase == TouchPhase.Moved)
 					{
 						Vector2 tempPos1 = Input.GetTouch(0).position;
 						Vector2 tempPos2 = Input.GetTouch(1).position;
-						// m_oPos1/m_oPos2 hold the previous frame's touches; on the first
-						// two-finger frame they are still their initial values, so that frame's
-						// comparison is against them.
+						// m_oPos1/m_oPos2 hold the previous frame's touches, or where the gesture began.
 						m_from = m_oPos2 - m_oPos1;
 						m_to = tempPos2 - tempPos1;
 						// 1 means shrink, 2 means grow, 0 means neither, which lets pan and twist

@@ -25,6 +25,7 @@ namespace UnityEngine
 
 	public enum TouchPhase
 	{
+		Began,
 		Moved,
 		Stationary
 	}

@@ -66,6 +66,10 @@ public class JobTests
 		Hold();
 		Scene.Gesture(5, (400, 300, -10, 0), (600, 300, 10, 0));
 		Assert.Equal(1 + 5*0.7f*Scene.Step, Dragon.m_followScale, 4);
+		// Two fingers put down elsewhere and moved together: no pinch against the last gesture.
+		float scale = Dragon.m_followScale;
+		Scene.Gesture(1, (100, 100, 1, 0), (100, 500, 1, 0));
+		Assert.Equal(scale, Dragon.m_followScale);
 	}
 
 	[Fact]
