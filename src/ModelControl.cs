@@ -59,7 +59,7 @@ public class ModelControl : MonoBehaviour
 	private Vector2 m_oPos1 = Vector2.one;
 	private Vector2 m_oPos2 = Vector2.zero;
 	private Vector2 m_from = Vector2.zero, m_to = Vector2.zero;
-	private float m_angel = 0.0f;
+	private float m_angle = 0.0f;
 
 	private void OnEnable()
 	{
@@ -165,15 +165,13 @@ public class ModelControl : MonoBehaviour
 	{
 		if (!KeepCameraFocus.m_isFrontCamera)
 		{
-			Vector3 scale = Vector3.one;
 			// Scale is rewritten every step from m_followScale, so changes to localScale made
 			// elsewhere are lost; the front camera mirrors Z.
-			transform.localScale = scale*m_followScale;
+			transform.localScale = Vector3.one*m_followScale;
 		}
 		else
 		{
-			Vector3 scale = new Vector3(1.0f, 1.0f, -1.0f);
-			transform.localScale = scale*m_followScale;
+			transform.localScale = new Vector3(1.0f, 1.0f, -1.0f)*m_followScale;
 		}
 
 		if (Camera.main != null)
@@ -278,16 +276,16 @@ public class ModelControl : MonoBehaviour
 						    	MoveModel();
 						    	if (_twoFingerRoatae)
 						    	{
-						    		m_angel = GetVector2Angel(m_from, m_to);
+						    		m_angle = GetVector2Angle(m_from, m_to);
 								    if (Camera.main != null)
 								    {
 								    	if (!KeepCameraFocus.m_isFrontCamera)
 								    	{
-										    transform.Rotate(Camera.main.transform.forward, m_angel*50*Time.deltaTime*m_zSpeed, Space.World);
+										    transform.Rotate(Camera.main.transform.forward, m_angle*50*Time.deltaTime*m_zSpeed, Space.World);
 								    	}
 								    	else
 								    	{
-										    transform.Rotate(Camera.main.transform.forward, -m_angel*50*Time.deltaTime*m_zSpeed, Space.World);
+										    transform.Rotate(Camera.main.transform.forward, -m_angle*50*Time.deltaTime*m_zSpeed, Space.World);
 								    	}
 								    }
 						    	}
@@ -322,7 +320,7 @@ public class ModelControl : MonoBehaviour
 		if (_aFingerRotate)
 		{
 			// Saved so the rotation can be undone when the bottom would come into view.
-			Vector3 pos = transform.eulerAngles;
+			Vector3 angles = transform.eulerAngles;
 
 			float touchX = Input.GetTouch(0).deltaPosition.x;
 			float touchY = Input.GetTouch(0).deltaPosition.y;
@@ -370,7 +368,7 @@ public class ModelControl : MonoBehaviour
 			if (!m_canLookDownSide && Vector3.Dot(transform.position - Camera.main.transform.position, Vector3.Cross(transform.right, transform.forward)) < 0)
 			{   
 				//检测获取到的model是否全部显示，不行则让Model不动
-				transform.eulerAngles = pos;
+				transform.eulerAngles = angles;
 			}
 		}
 	}
@@ -410,15 +408,14 @@ public class ModelControl : MonoBehaviour
 	/// </summary>
 	/// <param name="from"></param>
 	/// <param name="to"></param>
-	private float GetVector2Angel(Vector2 from, Vector2 to)
+	private float GetVector2Angle(Vector2 from, Vector2 to)
 	{
 		float _numerator = from.x*to.y - to.x*from.y;
 		float _fromFactor = Mathf.Sqrt(from.x*from.x + from.y*from.y);
 		float _toFactor = Mathf.Sqrt(to.x*to.x + to.y*to.y);
 		// Asin of the normalised cross product gives the signed angle in radians within
 		// -pi/2..pi/2; if either vector has zero length the division gives NaN.
-		float _sinAngel = Mathf.Asin(_numerator/(_fromFactor*_toFactor));
-		return _sinAngel;
+		return Mathf.Asin(_numerator/(_fromFactor*_toFactor));
 	}
 
 	/// <summary>
