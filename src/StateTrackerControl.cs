@@ -17,11 +17,11 @@ public class StateTrackerControl : MonoBehaviour, ITrackableEventHandler
 	
 	private TrackableBehaviour mTrackableBehaviour;
 	private AudioSource m_movieAudio;
-	private ImageTargetBehaviour m_canBehaveAgain;
+	private ImageTargetBehaviour m_imageTarget;
 	
 	void Start()
 	{
-		m_canBehaveAgain = GetComponent<ImageTargetBehaviour>();
+		m_imageTarget = GetComponent<ImageTargetBehaviour>();
 		
 		mTrackableBehaviour = GetComponent<TrackableBehaviour>();
 		if (mTrackableBehaviour)
@@ -41,16 +41,16 @@ public class StateTrackerControl : MonoBehaviour, ITrackableEventHandler
 		// so only one model shows.
 		if (GameManager.m_isModelExist && GameManager.m_target != gameObject)
 		{
-			if (m_canBehaveAgain != null)
+			if (m_imageTarget != null)
 			{
-				m_canBehaveAgain.enabled = false;
+				m_imageTarget.enabled = false;
 			}
 		}
 		else
 		{
-			if (m_canBehaveAgain != null)
+			if (m_imageTarget != null)
 			{
-				m_canBehaveAgain.enabled = true;
+				m_imageTarget.enabled = true;
 			}
 		}
 	}
@@ -136,14 +136,14 @@ public class StateTrackerControl : MonoBehaviour, ITrackableEventHandler
 			component.enabled = isVisable;
 		}
 
-		CheckThing(isVisable);
+		SetEffectsActive(isVisable);
 	}
 
 	/// <summary>
 	/// Toggles lights, animation and audio of the shown model.
 	/// </summary>
 	/// <param name="isVisable">If set to <c>true</c> the target is visible.</param>
-	private void CheckThing(bool isVisable)
+	private void SetEffectsActive(bool isVisable)
 	{
 		if (m_lights != null)
 		{
