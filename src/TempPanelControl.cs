@@ -77,9 +77,8 @@ public class TempPanelControl : MonoBehaviour
 
 	private void ChangePage()
 	{
-		float tempZoom = (Screen.width*1.0f/Screen.height);
 		// A CanvasScaler in a parent is required here, though Start checks for it.
-		float screenWidth = tempZoom * GetComponentInParent<CanvasScaler>().referenceResolution.y +2;
+		float screenWidth = (Screen.width*1.0f/Screen.height) * GetComponentInParent<CanvasScaler>().referenceResolution.y +2;
 		Debug.Log(screenWidth);
 
 		if (!clickDown && Input.touchCount == 1)
