@@ -18,90 +18,85 @@ public static class Program
 
 		tower.Report(Status.DETECTED);
 		tower.Report(Status.NOT_FOUND);
-		Print(12, "tower seen then lost: " + Shown(scene.m_models[1].gameObject));
+		Console.WriteLine("tower seen then lost: " + Shown(scene.m_models[1].gameObject));
 
 		dragon.Report(Status.DETECTED);
-		Print(10, "dragon detected: " + Shown(model.gameObject) + $", facing {model.eulerAngles}, control {control.enabled}");
+		Console.WriteLine("dragon detected: " + Shown(model.gameObject) + $", facing {model.eulerAngles}, control {control.enabled}");
 		dragon.Report(Status.TRACKED);
 		dragon.Report(Status.NOT_FOUND);
-		Print(11, $"dragon lost after TRACKED: held {GameManager.m_isModelExist} for {GameManager.m_target.name}, control {control.enabled}");
-		Print(7, $"control on: offset {control.m_newPosToCamera}, facing {model.eulerAngles}, dragon gyroscope {control.GetComponent<GSensorContoller>().enabled}");
+		Console.WriteLine($"dragon lost after TRACKED: held {GameManager.m_isModelExist} for {GameManager.m_target.name}, control {control.enabled}");
+		Console.WriteLine($"control on: offset {control.m_newPosToCamera}, facing {model.eulerAngles}, dragon gyroscope {control.GetComponent<GSensorContoller>().enabled}");
 		Scene.Run(Scene.Step);
 		tower.Report(Status.DETECTED);
-		Print(13, $"tower recognition {tower.enabled}, tower shown {scene.m_models[1].GetComponent<Renderer>().enabled}");
-		Print(1, $"camera at {scene.m_camera.transform.position} looking {scene.m_camera.transform.forward}: model at {model.position}, scale {model.localScale}");
+		Console.WriteLine($"tower recognition {tower.enabled}, tower shown {scene.m_models[1].GetComponent<Renderer>().enabled}");
+		Console.WriteLine($"camera at {scene.m_camera.transform.position} looking {scene.m_camera.transform.forward}: model at {model.position}, scale {model.localScale}");
 
 		Input.gyro.rotationRate = new Vector3(0, 1, 0);
 		Scene.Run(0.5f);
 		Input.gyro.rotationRate = Vector3.zero;
-		Print(8, $"phone turned 1 rad/s for 0.5 s: facing {model.eulerAngles}");
+		Console.WriteLine($"phone turned 1 rad/s for 0.5 s: facing {model.eulerAngles}");
 
 		Scene.Gesture(10, (500, 300, 0, 10));
-		Print(2, $"one finger up for 0.2 s: facing {model.eulerAngles}");
+		Console.WriteLine($"one finger up for 0.2 s: facing {model.eulerAngles}");
 		Scene.Gesture(10, (400, 300, -10, 0), (600, 300, 10, 0));
-		Print(3, $"fingers apart for 0.2 s: scale {control.m_followScale}");
+		Console.WriteLine($"fingers apart for 0.2 s: scale {control.m_followScale}");
 		Scene.Gesture(10, (300, 300, 8, 8), (700, 300, 8, 8));
-		Print(4, $"two fingers up-right for 0.2 s: offset {control.m_newPosToCamera}");
+		Console.WriteLine($"two fingers up-right for 0.2 s: offset {control.m_newPosToCamera}");
 		Scene.Gesture(5, (380, 380, 0, -4), (780, 380, 0, 4));
-		Print(4, $"two fingers twisted: facing {model.eulerAngles}, position {model.position}");
+		Console.WriteLine($"two fingers twisted: facing {model.eulerAngles}, position {model.position}");
 
 		string before = scene.m_material.mainTexture.name;
 		Scene.Gesture(5, (500, 300, 0, 0));
-		Print(9, $"tap: texture {before} -> {scene.m_material.mainTexture.name}");
+		Console.WriteLine($"tap: texture {before} -> {scene.m_material.mainTexture.name}");
 
 		Application.isEditor = true;
 		Input.keys.UnionWith(new[] { KeyCode.Q, KeyCode.W, KeyCode.E });
 		Scene.Run(0.5f);
 		Input.keys.Clear();
 		Application.isEditor = false;
-		Print(5, $"Q, W and E for 0.5 s in the editor: scale {control.m_followScale}, offset {control.m_newPosToCamera}, facing {model.eulerAngles}");
+		Console.WriteLine($"Q, W and E for 0.5 s in the editor: scale {control.m_followScale}, offset {control.m_newPosToCamera}, facing {model.eulerAngles}");
 		control.resetPos();
-		Print(7, $"resetPos: offset {control.m_newPosToCamera}, scale {control.m_followScale}, facing {model.eulerAngles}");
+		Console.WriteLine($"resetPos: offset {control.m_newPosToCamera}, scale {control.m_followScale}, facing {model.eulerAngles}");
 
 		scene.m_panel.gameObject.SetActive(true);
 		Scene.Run(0.1f);
-		Print(14, $"panel opening from {scene.m_panel.m_twPos.from}: at {scene.m_panel.transform.localPosition}, menu at {scene.m_menu.transform.localPosition}");
+		Console.WriteLine($"panel opening from {scene.m_panel.m_twPos.from}: at {scene.m_panel.transform.localPosition}, menu at {scene.m_menu.transform.localPosition}");
 		Scene.Run(0.5f);
-		Print(14, $"panel open at {scene.m_panel.transform.localPosition}, menu at {scene.m_menu.transform.localPosition}");
+		Console.WriteLine($"panel open at {scene.m_panel.transform.localPosition}, menu at {scene.m_menu.transform.localPosition}");
 		Scene.Gesture(5, (600, 300, -20, 0));
 		Scene.Run(0.5f);
-		Print(15, "swipe left: pages at " + Pages(scene));
+		Console.WriteLine("swipe left: pages at " + Pages(scene));
 		Scene.Gesture(5, (400, 300, 20, 0));
 		Scene.Gesture(5, (400, 300, 20, 0));
 		Scene.Run(0.5f);
-		Print(15, "two swipes right: pages at " + Pages(scene));
+		Console.WriteLine("two swipes right: pages at " + Pages(scene));
 		scene.m_back.onClick.Invoke();
 		Scene.Run(0.4f);
-		Print(14, $"back, 0.4 s on: panel active {scene.m_panel.gameObject.activeSelf} at {scene.m_panel.transform.localPosition}");
+		Console.WriteLine($"back, 0.4 s on: panel active {scene.m_panel.gameObject.activeSelf} at {scene.m_panel.transform.localPosition}");
 		Scene.Run(0.2f);
-		Print(14, $"0.6 s on: panel active {scene.m_panel.gameObject.activeSelf}");
+		Console.WriteLine($"0.6 s on: panel active {scene.m_panel.gameObject.activeSelf}");
 
 		scene.m_record.onClick.Invoke();
 		Scene.Run(Scene.Step);
-		Print(16, $"record in {GameManager.Inst.m_pMode}: UI shown {scene.m_mainUpUI.activeSelf}");
+		Console.WriteLine($"record in {GameManager.Inst.m_pMode}: UI shown {scene.m_mainUpUI.activeSelf}");
 		GameManager.Inst.m_pMode = GameManager.PhoneMode.VedioMode;
 		scene.m_record.onClick.Invoke();
 		Scene.Run(2.5f);
-		Print(16, $"record in VedioMode, 2.5 s on: timer {scene.m_timer.text}, UI shown {scene.m_mainUpUI.activeSelf}, stop button {scene.m_stop.gameObject.activeSelf}");
+		Console.WriteLine($"record in VedioMode, 2.5 s on: timer {scene.m_timer.text}, UI shown {scene.m_mainUpUI.activeSelf}, stop button {scene.m_stop.gameObject.activeSelf}");
 		scene.m_stop.onClick.Invoke();
 		Scene.Run(Scene.Step);
-		Print(16, $"stop: timer {scene.m_timer.text}, UI shown {scene.m_mainUpUI.activeSelf}");
+		Console.WriteLine($"stop: timer {scene.m_timer.text}, UI shown {scene.m_mainUpUI.activeSelf}");
 		scene.m_record.onClick.Invoke();
 		Scene.Run(10.1f);
-		Print(16, $"record for 10 s: timer {scene.m_timer.text}, UI shown {scene.m_mainUpUI.activeSelf}");
+		Console.WriteLine($"record for 10 s: timer {scene.m_timer.text}, UI shown {scene.m_mainUpUI.activeSelf}");
 
 		dragon.Report(Status.DETECTED);
-		Print(7, $"dragon seen again, control off: local {model.localPosition}, {model.localRotation.eulerAngles}, scale {model.localScale}, gyroscope {control.GetComponent<GSensorContoller>().enabled}");
+		Console.WriteLine($"dragon seen again, control off: local {model.localPosition}, {model.localRotation.eulerAngles}, scale {model.localScale}, gyroscope {control.GetComponent<GSensorContoller>().enabled}");
 		dragon.Report(Status.TRACKED);
 		dragon.Report(Status.NOT_FOUND);
 		Input.keys.Add(KeyCode.Escape);
 		Scene.Run(Scene.Step);
-		Print(6, $"Escape: quit {Application.hasQuit}");
-	}
-
-	private static void Print(int job, string line)
-	{
-		Console.WriteLine($"job {job,2}: {line}");
+		Console.WriteLine($"Escape: quit {Application.hasQuit}");
 	}
 
 	private static string Shown(GameObject model)

@@ -8,7 +8,7 @@ using Status = Vuforia.TrackableBehaviour.Status;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The jobs of ../shared/JOBS.md, each run through the start's own scene, then the rules they rest on.
+/// The viewer's jobs, each run through the start's own scene, then the rules they rest on.
 /// </summary>
 public class JobTests
 {
