@@ -92,7 +92,6 @@ public class JobTests
 	public void TwoFingersPanAndTwist()
 	{
 		Hold();
-		Scene.Gesture(1, (400, 300, -1, 0), (600, 300, 1, 0));
 		Scene.Gesture(2, (399, 300, 16, -16), (601, 300, 16, -16));
 		float pan = 4*0.8f*5/20*7*Scene.Step;
 		Assert.Equal(2*pan, Dragon.m_newPosToCamera.x, 4);
@@ -115,7 +114,6 @@ public class JobTests
 		Quaternion before = Model.rotation;
 		Scene.Gesture(1, (500, 300, 0, 50));
 		Same(Quaternion.AngleAxis(-0.7f*160*Scene.Step, Camera.right)*before, Model);
-		Scene.Gesture(1, (400, 300, -1, 0), (600, 300, 1, 0));
 		Scene.Gesture(1, (399, 300, 0, 16), (601, 300, 0, 16));
 		Assert.Equal(-4*0.8f*5/20*7*Scene.Step*480/1024, Dragon.m_newPosToCamera.y, 4);
 	}
